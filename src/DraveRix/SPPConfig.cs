@@ -207,7 +207,7 @@ namespace DraveRix
         /// </summary>
         public string Text;
         public string TimeStamp;
-        public List<RemoteFileInfo_Ver0_0_1> Files = new List<RemoteFileInfo_Ver0_0_1>();
+        public List<RemoteFileInfo> Files = new List<RemoteFileInfo>();
         public object Config;
 
 
@@ -219,7 +219,7 @@ namespace DraveRix
         {
             float total = 0;
 
-            foreach (RemoteFileInfo_Ver0_0_1 file in this.Files)
+            foreach (RemoteFileInfo file in this.Files)
             {
                 total += file.Size;
             }
@@ -241,7 +241,7 @@ namespace DraveRix
                 List<object> files = (dict["files"] as List<object>);
                 foreach (object file in files)
                 {
-                    var remoteFile = new RemoteFileInfo_Ver0_0_1();
+                    var remoteFile = new RemoteFileInfo();
                     remoteFile.Parse(file as Dictionary<string, object>);
                     this.Files.Add(remoteFile);
                 }
@@ -838,6 +838,85 @@ namespace DraveRix
                 }
                 dict.Add("subNodes", nodes);
             }
+
+            return dict;
+        }
+    }
+
+    public class SPPProject_Ver0_0_1
+    {
+        public string Name;
+
+        public List<SPPChapter_Ver0_0_1> Chapters = new List<SPPChapter_Ver0_0_1>();
+
+        public static SPPProject_Ver0_0_1 Parse(Dictionary<string, object> dict)
+        {
+            var inst = new SPPProject_Ver0_0_1();
+            inst.Name = dict["name"] as string;
+            if (dict.ContainsKey("chapters"))
+            {
+                var chapters = dict["chapters"] as List<object>;
+                foreach (var chapter in chapters)
+                {
+                    inst.Chapters.Add(SPPChapter_Ver0_0_1.Parse(chapter as Dictionary<string, object>));
+                }
+            }
+            return inst;
+        }
+
+        public Dictionary<string, object> ToDict()
+        {
+            var dict = new Dictionary<string, object>();
+            dict.Add("name", this.Name);
+            var chapters = new List<object>();
+            foreach (SPPChapter_Ver0_0_1 chapter in this.Chapters)
+            {
+                chapters.Add(chapter.ToDict());
+            }
+            dict.Add("chapters", chapters);
+
+            return dict;
+        }
+    }
+
+    public class SPPText_Ver0_0_1 : SPPNode_Ver0_0_1
+    {
+        public ResourceGroup_Ver0_0_1 ResGroup = new ResourceGroup_Ver0_0_1();
+
+        override protected void ParseWithType(Dictionary<string, object> dict)
+        {
+            this.ResGroup.Parse(dict["resourceGroup"] as Dictionary<string, object>);
+        }
+
+        public override Dictionary<string, object> ToDict()
+        {
+            var dict = base.ToDict();
+            dict.Add("resourceGroup", this.ResGroup.ToDict());
+
+            return dict;
+        }
+    }
+
+    public class SPPVideo_Ver0_0_1 : SPPNode_Ver0_0_1
+    {
+        public bool IsAutoPlay = false;
+        public bool IsLoop = false;
+        public ResourceGroup_Ver0_0_1 ResGroup = new ResourceGroup_Ver0_0_1();
+
+        override protected void ParseWithType(Dictionary<string, object> dict)
+        {
+            this.IsAutoPlay = (dict["autoPlay"] as string == "1");
+            this.IsLoop = (dict["loopCount"] as string == "1");
+
+            this.ResGroup.Parse(dict["resourceGroup"] as Dictionary<string, object>);
+        }
+
+        public override Dictionary<string, object> ToDict()
+        {
+            var dict = base.ToDict();
+            dict.Add("autoPlay", IsAutoPlay ? "1" : "0");
+            dict.Add("loopCount", IsLoop ? "1" : "0");
+            dict.Add("resourceGroup", this.ResGroup.ToDict());
 
             return dict;
         }
