@@ -6,6 +6,6 @@ namespace DraveRix {
     /// </summary>
     public class SceneInfo {
         public ARDeviceSceneConfig SceneConfig;
-        public SceneType Type;
+        public PatternType Type;
     }
 }
