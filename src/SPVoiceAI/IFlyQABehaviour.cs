@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Threading;
-using EasyAR;
+using DraveRix.MiniJSON;
 using System.Collections.Generic;
 using System.Text;
 
