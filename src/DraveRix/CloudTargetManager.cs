@@ -181,8 +181,7 @@ namespace DraveRix{
 						resultPattern = new MetaioPattern(){
 							Id = pattern.Id, Path = pattern.Path, Size = 100, Thresh = 0.6f, Width = pattern.WidthPX, Height = pattern.HeightPX
 						};
-						resultSppConfig = new SPPConfig();
-						resultSppConfig.Parse(args.MetaData);
+						resultSppConfig = SPPConfig.Parse(args.MetaData);
 						
 						patternIdInfoDic.Add(pattern.Id, new CloudPatternConfigInfo(){Pattern = resultPattern, SppConfig = resultSppConfig});
 					}
