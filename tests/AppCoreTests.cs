@@ -226,7 +226,8 @@ public class AppCoreTests : IDisposable
 		Set("SCENE_CONFIG_URL", "file://" + scenes + "/{0}.json");
 		PlayerPrefs.SetString("ARSceneCache", "-gone");
 		StartApp();
-		Assert.Contains("[android] UIPlugin.showMessage(1)", Printed());	// the built-in scene only
+		Assert.Single(Printed().Split('\n'), line => line.Contains("showMessage"));	// the built-in scene's only
+		Assert.Empty(LoadedPatterns());
 
 		Native("SubmitInvitationCode", null);
 		Assert.DoesNotContain("showMessage", Printed());

@@ -115,8 +115,7 @@ namespace DraveRix{
 				RemoteFileInfo imageFile = patternInfo.Files[0];
 				string imagePath = Path.Combine(Application.persistentDataPath, imageFile.FileName);
 				if(LocalFileManager.Instance.CheckFileState(imagePath) != FileState.Exist){
-					// Urls may be relative to the scene config's own url.
-					WWW imageWWW = new WWW(new System.Uri(new System.Uri(configUrl), imageFile.Url).AbsoluteUri);
+					WWW imageWWW = new WWW(ResolveUrl(configUrl, imageFile.Url));
 					yield return imageWWW;
 					if(!string.IsNullOrEmpty(imageWWW.error)){
 						LoadDeviceSceneFail(sceneId, UIMessage.SceneLoadFail, imageWWW.error, fromCache);
@@ -154,6 +153,13 @@ namespace DraveRix{
 			if(showImmediately){
 				ShowContent(sceneId);
 			}
+		}
+		
+		/// <summary>
+		/// A url in a scene config may be relative to the config's own url.
+		/// </summary>
+		private static string ResolveUrl(string configUrl, string url){
+			return url.Contains("://") ? url : configUrl.Substring(0, configUrl.LastIndexOf('/') + 1) + url;
 		}
 		
 		private void LoadDeviceSceneFail(string sceneId, UIMessage msg, string error, bool fromCache){
@@ -280,10 +286,8 @@ namespace DraveRix{
 				player.IsLoop = video.LoopCount == 1;
 				player.TransparentType = video.TransparentInfo.Type;
 				player.VideoScaleMode = (VideoPlayer.ScaleMode)video.AutoScale;
+				player.Load(ResolveUrl(string.Format(Config.SceneConfigUrl, sceneId), video.GetOptimalVideoResInfo().Files[0].Url));
 				player.AutoScale(Screen.width, Screen.height);
-				
-				string configUrl = string.Format(Config.SceneConfigUrl, sceneId);
-				player.Load(new System.Uri(new System.Uri(configUrl), video.GetOptimalVideoResInfo().Files[0].Url).AbsoluteUri);
 			}
 			return nodeObject;
 		}
