@@ -158,13 +158,13 @@ public class AndroidSideTests : IDisposable
 
 		Assert.False(player.IsAutoScale);
 		Vector3 scale = player.transform.localScale;
-		Assert.Equal(x, scale.x, 4);
-		Assert.Equal(0f, scale.y, 4);
-		Assert.Equal(z, scale.z, 4);
+		Assert.Equal(x, scale.x, 1e-5f);
+		Assert.Equal(0f, scale.y, 1e-5f);
+		Assert.Equal(z, scale.z, 1e-5f);
 		Material material = player.GetComponent<MeshRenderer>().material;
-		Assert.Equal(-1f, material.mainTextureScale.x, 4);
-		Assert.Equal(textureScaleY, material.mainTextureScale.y, 4);
-		Assert.Equal(textureOffsetY, material.mainTextureOffset.y, 4);
+		Assert.Equal(-1f, material.mainTextureScale.x, 1e-5f);
+		Assert.Equal(textureScaleY, material.mainTextureScale.y, 1e-5f);
+		Assert.Equal(textureOffsetY, material.mainTextureOffset.y, 1e-5f);
 	}
 
 	[Fact]
