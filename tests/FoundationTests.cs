@@ -52,7 +52,7 @@ public class FoundationTests : IDisposable
         Assert.Equal(16000, back.frequency);
         var samples = new float[2];
         back.GetData(samples, 0);
-        Assert.Equal(new[] { 0.25f, -0.25f }, samples);     // 16384 / 65536, as the code scales
+        Assert.Equal(new[] { 0.5f, -0.5f }, samples);
         Assert.Null(format.ByteFormatToClip(new byte[0]));
     }
 

@@ -44,9 +44,7 @@ namespace SPVoiceAI
             {
                 var _d = new byte[]{data[i * 2],data[i*2+1]};
                 var _i = BitConverter.ToInt16(_d,0);
-                // Divides by 65536 rather than 32768, so samples land in about -0.5 to 0.5; for
-                // example 16384 becomes 0.25.
-                sample[i] = (float)(_i / 65536.0);
+                sample[i] = (float)(_i / 32768.0);
             }
             _clip.SetData(sample, 0);
             return _clip;
