@@ -120,12 +120,11 @@ public class ConfigModelTests
 		string iosOnly = Node("assetBundle", "B", ",\"resourceGroup\":" + Group("assetBundle", Res("ios", "assetBundle", "")));
 		Assert.Throws<BundleInvalidException>(() => SPPConfig.Parse(Sppc("1.0.0", iosOnly)));
 
-		string noResources = Node("assetBundle", "B", ",\"resourceGroup\":{\"type\":\"assetBundle\",\"id\":\"1\",\"timestamp\":\"5\",\"resources\":null}");
-		Assert.Throws<BundleInvalidException>(() => SPPConfig.Parse(Sppc("1.0.0", noResources)));
+		string nullResources = Node("assetBundle", "B", ",\"resourceGroup\":{\"type\":\"assetBundle\",\"id\":\"1\",\"timestamp\":\"5\",\"resources\":null}");
+		Assert.Throws<BundleInvalidException>(() => SPPConfig.Parse(Sppc("1.0.0", nullResources)));
 
-		// Other errors in the group, such as a missing key, pass through unchanged.
-		string noKey = Node("assetBundle", "B", ",\"resourceGroup\":{\"type\":\"assetBundle\",\"id\":\"1\",\"timestamp\":\"5\"}");
-		Assert.Throws<KeyNotFoundException>(() => SPPConfig.Parse(Sppc("1.0.0", noKey)));
+		string noResources = Node("assetBundle", "B", ",\"resourceGroup\":{\"type\":\"assetBundle\",\"id\":\"1\",\"timestamp\":\"5\"}");
+		Assert.Throws<BundleInvalidException>(() => SPPConfig.Parse(Sppc("1.0.0", noResources)));
 	}
 
 	const string ProjectHead = "\"id\":\"p1\",\"name\":\"Proj\",\"timestamp\":\"3\",\"targetLostDisplay\":\"1\",\"markerOrientation\":\"2\",\"extendedTracking\":\"1\",\"poseFilter\":\"0\",\"qrCodeGenEnable\":\"1\"";

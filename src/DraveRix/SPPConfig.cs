@@ -144,7 +144,7 @@ namespace DraveRix
             // id, for example Video plus "12" gives "Video12".
             this.Name = dict.ContainsKey("name") ? dict["name"] as string : this.Type + this.ID;
             this.TimeStamp = dict["timestamp"] as string;
-            var resources = dict["resources"] as Dictionary<string, object>;
+            var resources = dict.ContainsKey("resources") ? dict["resources"] as Dictionary<string, object> : null;
             // A missing or non-object "resources" entry is the one case reported as
             // ResourceInvalidException, which SPPAssetBundle_Ver0_0_1 converts into
             // BundleInvalidException.
