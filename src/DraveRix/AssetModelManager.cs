@@ -90,21 +90,21 @@ namespace DraveRix
             // completes at once with IsSuccessed left false.
             if (modelExtension.Equals(VeldeTor_Model_Extension))
             {
-                var request = UnityModel.importAsync(path);
+                var request = ThreeImporter.importAsync(path);
                 // Polls once per frame until the asynchronous import reports done.
                 while (!request.isDone)
                 {
                     yield return 0;
                 }
 
-                if (request.unityModelGameObject != null)
+                if (request.threeGameObject != null)
                 {
                     if (Config.EnableDebugLog())
                     {
                         Debug.Log(string.Format("[Unity] Load model successed : {0}", path));
                     }
 
-                    modelInfo.Origin = request.unityModelGameObject;
+                    modelInfo.Origin = request.threeGameObject;
                     // The shared root is hidden from the hierarchy so it does not show as a scene
                     // object.
                     modelInfo.Origin.hideFlags = HideFlags.HideInHierarchy;
