@@ -28,12 +28,16 @@ public class ThreeModelImporterV3
         foreach (ThreeFaceV3 face in model.faces)
         {
             int first = vertices.Count;
-            for (int i = 0; i < face.vertices.Length; i++)
+            int n = face.vertices.Length;
+            for (int i = 0; i < n; i++)
             {
+                // readFace reverses the winding of the vertex indices only (2nd and last swapped);
+                // the UV, normal and colour indices keep the file's order, so corner i takes corner j's.
+                int j = i == 1 ? n - 1 : (i == n - 1 ? 1 : i);
                 vertices.Add(getVector3(model.vertices, face.vertices[i]));
-                normals.Add(face.normals != null ? getVector3(model.normals, face.normals[i]) : Vector3.zero);
-                uvs.Add(face.uvs != null && face.uvs.Length > 0 ? getVector2(model.uvs[0], face.uvs[0][i]) : Vector2.zero);
-                colors.Add(face.colors != null ? getColor(model.colors[face.colors[i]]) : new Color(1f, 1f, 1f));
+                normals.Add(face.normals != null ? getVector3(model.normals, face.normals[j]) : Vector3.zero);
+                uvs.Add(face.uvs != null && face.uvs.Length > 0 ? getVector2(model.uvs[0], face.uvs[0][j]) : Vector2.zero);
+                colors.Add(face.colors != null ? getColor(model.colors[face.colors[j]]) : new Color(1f, 1f, 1f));
             }
             hasNormals |= face.normals != null;
             hasUvs |= face.uvs != null && face.uvs.Length > 0;
@@ -43,7 +47,7 @@ public class ThreeModelImporterV3
             subMesh.Add(first);
             subMesh.Add(first + 1);
             subMesh.Add(first + 2);
-            if (face.vertices.Length == 4)
+            if (n == 4)
             {
                 subMesh.Add(first);
                 subMesh.Add(first + 2);
