@@ -100,6 +100,7 @@ public class VoiceTests : IDisposable
 	[Fact]
 	public void RecordingWithoutWavRequestOrWithoutMicrophone()
 	{
+		Environment.SetEnvironmentVariable("MICROPHONE_WAV", null);
 		StartVoice();
 		int events = 0;
 		sender.RecordingAction += v => events++;
