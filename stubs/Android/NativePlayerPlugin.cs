@@ -103,7 +103,7 @@ namespace cn.easyar.videodecode.unity
 			try
 			{
 				if (path.StartsWith("file://"))
-					path = new Uri(path).LocalPath;
+					path = Uri.UnescapeDataString(path.Substring("file://".Length));
 				byte[] data = File.ReadAllBytes(path);
 				ReadBoxes(data, 0, data.Length, player);
 			}
