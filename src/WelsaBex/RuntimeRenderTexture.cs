@@ -1,4 +1,5 @@
 using UnityEngine;
+using DraveRix;
 using System;
 
 namespace WelsaBex
