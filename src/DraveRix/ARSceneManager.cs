@@ -256,6 +256,8 @@ namespace DraveRix{
 				foreach(SPPNode node in chapter.Nodes){
 					chapterBehaviour.NodeObjects.Add(node, BuildNode(node, chapterObject.transform, sceneId));
 				}
+				// the nodes start at the transforms their config gives
+				chapterBehaviour.ResetNodes();
 				
 				projectBehaviour.Chapters.Add(chapterBehaviour);
 				chapterBehaviour.Show(false);
@@ -271,9 +273,6 @@ namespace DraveRix{
 		private GameObject BuildNode(SPPNode node, Transform parent, string sceneId){
 			GameObject nodeObject = new GameObject(node.Name);
 			nodeObject.transform.SetParent(parent, false);
-			nodeObject.transform.localPosition = node.Position;
-			nodeObject.transform.localRotation = Quaternion.Euler(node.Rotation);
-			nodeObject.transform.localScale = node.Scale;
 			
 			SPPVideo video = node as SPPVideo;
 			if(video != null){
