@@ -93,7 +93,8 @@ public class ThreeModelImporterV3
 
     static Vector3 getVector3(float[] data, uint index)
     {
-        return new Vector3(data[index * 3], data[index * 3 + 1], data[index * 3 + 2]);
+        // Positions and normals: x mirrored into Unity's left-handed space, the other half of readFace's reversed winding.
+        return new Vector3(-data[index * 3], data[index * 3 + 1], data[index * 3 + 2]);
     }
 
     static Vector2 getVector2(float[] data, uint index)

@@ -59,7 +59,7 @@ public class ModelTests : IDisposable
         }
     }
 
-    // A quad (material 0, textured, per-corner UVs) and a triangle (material 1, green).
+    // A quad (material 0, textured, per-corner UVs) and a triangle (material 1, green, normals +z).
     string WritePackage(string name)
     {
         Texture2D png = new Texture2D(4, 2);
@@ -72,8 +72,9 @@ public class ModelTests : IDisposable
             { "data/fnT", Encoding.UTF8.GetBytes(json) },
             { "data/vXR", Floats(0, 0, 0, 1, 0, 0, 1, 1, 0, 0, 1, 0, 2, 0, 0) },
             { "data/yT10", Floats(0, 0, 1, 0, 1, 1, 0, 1) },
-            // type 11 = quad | material | vertex uv; type 2 = material
-            { "data/0v9", UInts(11, 0, 1, 2, 3, 0, 0, 1, 2, 3, 2, 1, 4, 2, 1) },
+            { "data/DSi", Floats(0, 0, 1) },
+            // type 11 = quad | material | vertex uv; type 34 = material | vertex normal
+            { "data/0v9", UInts(11, 0, 1, 2, 3, 0, 0, 1, 2, 3, 34, 1, 4, 2, 1, 0, 0, 0) },
             { "data/tex.png", png.EncodeToPNG() },
         });
         return file;
@@ -98,10 +99,14 @@ public class ModelTests : IDisposable
         Assert.Equal(7, mesh.vertices.Length);
         int[] triangles = mesh.triangles;
         Assert.Equal(9, triangles.Length);
-        // The quad's first triangle, wound as readFace turns it: (0,0,0), (0,1,0), (1,1,0).
+        // The quad's first triangle, wound as readFace turns it and mirrored in x: (0,0,0), (0,1,0), (-1,1,0).
         Assert.Equal(new Vector3(0, 1, 0), mesh.vertices[triangles[1]]);
-        Assert.Equal(new Vector3(1, 1, 0), mesh.vertices[triangles[2]]);
+        Assert.Equal(new Vector3(-1, 1, 0), mesh.vertices[triangles[2]]);
         Assert.Equal(new Vector2(0, 1), mesh.uv[triangles[1]]);
+        // The triangle's front side, cross(b-a, c-a), faces the way of its normal.
+        Vector3 a = mesh.vertices[triangles[6]];
+        Vector3 front = Vector3.Cross(mesh.vertices[triangles[7]] - a, mesh.vertices[triangles[8]] - a);
+        Assert.True(Vector3.Dot(front, mesh.normals[triangles[6]]) > 0);
 
         Material[] materials = model.GetComponent<MeshRenderer>().materials;
         Assert.Equal(2, materials.Length);

@@ -9,7 +9,7 @@ namespace DraveRix
 {
     public static class Utils
     {
-        private static readonly byte[] PrefsKey = SHA256.HashData(Encoding.UTF8.GetBytes("DraveRix.Utils.PlayerPrefs"));
+        private static readonly byte[] PrefsKey = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("DraveRix.Utils.PlayerPrefs"));
 
         /// <summary>
         /// "1.4.2" gives {1, 4, 2}; missing or unreadable parts are 0, so the list always has count items.
@@ -59,7 +59,8 @@ namespace DraveRix
             {
                 aes.Key = PrefsKey;
                 aes.GenerateIV();
-                byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(value), aes.IV);
+                byte[] plain = Encoding.UTF8.GetBytes(value);
+                byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
                 byte[] data = new byte[aes.IV.Length + cipher.Length];
                 aes.IV.CopyTo(data, 0);
                 cipher.CopyTo(data, aes.IV.Length);
@@ -85,7 +86,8 @@ namespace DraveRix
                     aes.Key = PrefsKey;
                     byte[] iv = new byte[16];
                     Array.Copy(data, iv, 16);
-                    return Encoding.UTF8.GetString(aes.DecryptCbc(new ReadOnlySpan<byte>(data, 16, data.Length - 16), iv));
+                    aes.IV = iv;
+                    return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 16, data.Length - 16));
                 }
             }
             catch (Exception)
