@@ -200,16 +200,17 @@ public class AndroidSideTests : IDisposable
 		VideoPlayer player = NewPlayer();
 		player.Load(WriteMp4(640, 480, 1000));
 		string playerId = player.gameObject.name;
-		Assert.True(player.Unload());
-		Assert.Equal(VideoPlayer.LoadState.Unknown, player.CurLoadState);
-		Assert.Equal(-1, player.GetCurPosition());
-		Assert.Throws<KeyNotFoundException>(() => cn.easyar.videodecode.unity.NativePlayerPlugin.getPlayerState(playerId));
 
 		VideoPlayer broken = NewPlayer();
 		broken.Load(Path.Combine(dir, "missing.mp4"));
 		Engine.Frame();
 		Assert.Equal(VideoPlayer.LoadState.LoadError, broken.CurLoadState);
 		Assert.False(broken.Play());
+
+		Assert.True(player.Unload());
+		Assert.Equal(VideoPlayer.LoadState.Unknown, player.CurLoadState);
+		Assert.Equal(-1, player.GetCurPosition());
+		Assert.Throws<KeyNotFoundException>(() => cn.easyar.videodecode.unity.NativePlayerPlugin.getPlayerState(playerId));
 	}
 
 	[Fact]
