@@ -52,8 +52,11 @@ public class ThreeFaceImporterV3
             }
         }
 
-        // Face normal and face color flags read no values here, so data carrying them would shift
-        // every later field.
+        // A face normal or face color index is skipped; only the per-vertex ones are kept.
+        if (face.type.hasFaceNormal())
+        {
+            offset++;
+        }
         if (face.type.hasFaceVertexNormal())
         {
             face.normals = new uint[faceVertices];
@@ -63,6 +66,10 @@ public class ThreeFaceImporterV3
             }
         }
 
+        if (face.type.hasFaceColor())
+        {
+            offset++;
+        }
         if (face.type.hasFaceVertexColor())
         {
             face.colors = new uint[faceVertices];

@@ -83,7 +83,7 @@ public class AndroidSideTests : IDisposable
 		player.IsAutoPlay = true;
 		player.Volume = 0.5f;
 
-		player.Load(WriteMp4(640, 480, 1000));
+		Assert.True(player.Load(WriteMp4(640, 480, 1000)));
 		Engine.Frame();
 
 		Assert.Equal(1, ready);
@@ -211,6 +211,14 @@ public class AndroidSideTests : IDisposable
 		Assert.Equal(VideoPlayer.LoadState.Unknown, player.CurLoadState);
 		Assert.Equal(-1, player.GetCurPosition());
 		Assert.Throws<KeyNotFoundException>(() => cn.easyar.videodecode.unity.NativePlayerPlugin.getPlayerState(playerId));
+
+		// Unloaded while still loading (an inactive object hears no state change): the native player is released too.
+		VideoPlayer hidden = NewPlayer();
+		hidden.gameObject.SetActive(false);
+		hidden.Load(Path.Combine(dir, "missing.mp4"));
+		string hiddenId = hidden.gameObject.name;
+		Assert.True(hidden.Unload());
+		Assert.Throws<KeyNotFoundException>(() => cn.easyar.videodecode.unity.NativePlayerPlugin.getPlayerState(hiddenId));
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using DraveRix;
 using Xunit;
 
@@ -146,22 +147,31 @@ public class ConfigModelTests
 		string resources = Res("origin", "video", "") + "," + Res("low", "video", ",\"files\":[" + FileJson("l", "http://h/l.mp4") + "]") + "," + Res("high", "video", "");
 		string json = "{" + ProjectHead + ",\"customUiEnable\":\"1\",\"assetBundleCenterOnScreenEnable\":\"1\",\"markerScreenProportionType\":\"2\",\"markerScreenProportionValue\":\"0.5\""
 			+ ",\"interaction\":{\"draggable\":\"0\",\"scalable\":\"1\",\"rotatable\":\"0\"}"
-			+ ",\"trackableInfo\":{\"type\":\"image\",\"width\":\"4\",\"height\":\"3\",\"length\":\"0\",\"topDiameter\":\"0\",\"sideLength\":\"0\",\"bottomDiameter\":\"0\"}"
+			+ ",\"trackableInfo\":{\"type\":\"image\",\"width\":\"4.5\",\"height\":\"3\",\"length\":\"0\",\"topDiameter\":\"0\",\"sideLength\":\"0\",\"bottomDiameter\":\"0\"}"
 			+ ",\"chapters\":[{\"id\":\"c1\",\"name\":\"C1\",\"timestamp\":\"4\",\"nodes\":["
-			+ ProjectVideo("V", resources, ",\"subNodes\":[" + ProjectVideo("Sub", Res("low", "video", ""), "") + "]") + ","
+			+ ProjectVideo("V", resources, ",\"subNodes\":[" + ProjectNode("assetBundle", "Sub", ",\"resourceGroup\":" + BundleGroup) + "]") + ","
 			+ ProjectNode("assetBundle", "B", ",\"resourceGroup\":" + BundleGroup) + "]}]}";
 
 		var first = new SPPProject();
-		first.Parse(json);
 		var project = new SPPProject();
-		project.Parse(first.ToJson());
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");	// a device whose decimal separator is a comma
+		try
+		{
+			first.Parse(json);
+			project.Parse(first.ToJson());
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(first.ToJson(), project.ToJson());
 
 		Assert.Equal(new object[] { "p1", "Proj", "3", 1, 2, 1, 0, 1, 1, 1, 2, 0.5f, 0, 1, 0 }, new object[] { project.Id, project.Name, project.TimeStamp,
 			project.TargetLostDisplay, project.MarkerOrientation, project.ExtendedTracking, project.PoseFilter, project.QRCodeGenEnable, project.CustomUiEnable,
 			project.AssetBundleCenterOnScreenEnable, project.MarkerScreenProportionType, project.MarkerScreenProportionValue,
 			project.InteractionDraggable, project.InteractionScalable, project.InteractionRotatable });
-		Assert.Equal(new object[] { "image", 4f, 3f }, new object[] { project.TrackableInfo.Type, project.TrackableInfo.Width, project.TrackableInfo.Height });
+		Assert.Equal(new object[] { "image", 4.5f, 3f }, new object[] { project.TrackableInfo.Type, project.TrackableInfo.Width, project.TrackableInfo.Height });
 
 		SPPChapter chapter = Assert.Single(project.Chapters);
 		Assert.Equal(new object[] { "c1", "C1", "4" }, new object[] { chapter.Id, chapter.Name, chapter.TimeStamp });
@@ -170,8 +180,8 @@ public class ConfigModelTests
 			video.FullScreenInfo.Enable, video.TransparentInfo.Type });
 		Assert.Equal(new UnityEngine.Vector3(0, 90, 0), video.Rotation);
 		Assert.Equal(2048f, video.ResGroup.GetResourceInfo("low").GetTotalSize());
-		// Sub-nodes are built with their parent's type.
-		Assert.Equal("Sub", Assert.IsType<SPPVideo>(Assert.Single(video.SubNodes)).Name);
+		// Each sub-node is built from its own type.
+		Assert.Equal("Sub", Assert.IsType<SPPAssetBundle>(Assert.Single(video.SubNodes)).Name);
 
 		var bundle = Assert.IsType<SPPAssetBundle>(chapter.Nodes[1]);
 		Assert.Equal(ResourceType.Video, bundle.ABConfig.ResourceInfoDict["9"].ResourcesType);

@@ -125,6 +125,9 @@ public class FoundationTests : IDisposable
         Assert.Equal(new[] { "b" }, new RestrictedCache("scenes", 3).ReadFromCache());
         smaller.ClearCache();
         Assert.Empty(new RestrictedCache("scenes", 3).ReadFromCache());
+
+        smaller.SaveInCache("cloud-id-7");  // a hyphenated id reads back as one entry
+        Assert.Equal(new[] { "cloud-id-7" }, new RestrictedCache("scenes", 3).ReadFromCache());
     }
 
     [Fact]

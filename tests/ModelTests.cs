@@ -73,8 +73,8 @@ public class ModelTests : IDisposable
             { "data/vXR", Floats(0, 0, 0, 1, 0, 0, 1, 1, 0, 0, 1, 0, 2, 0, 0) },
             { "data/yT10", Floats(0, 0, 1, 0, 1, 1, 0, 1) },
             { "data/DSi", Floats(0, 0, 1) },
-            // type 11 = quad | material | vertex uv; type 34 = material | vertex normal
-            { "data/0v9", UInts(11, 0, 1, 2, 3, 0, 0, 1, 2, 3, 34, 1, 4, 2, 1, 0, 0, 0) },
+            // type 11 = quad | material | vertex uv; type 114 = material | face normal | vertex normal | face colour
+            { "data/0v9", UInts(11, 0, 1, 2, 3, 0, 0, 1, 2, 3, 114, 1, 4, 2, 1, 0, 0, 0, 0, 0) },
             { "data/tex.png", png.EncodeToPNG() },
         });
         return file;
@@ -184,6 +184,13 @@ public class ModelTests : IDisposable
         Assert.True(first == null);
         Assert.True(mesh == null);
         Assert.True(texture == null);
+
+        // Released before its import ends: the root it brings is destroyed, not left behind.
+        manager.Request(path, one);
+        manager.Release(path, one);
+        Thread.Sleep(500);                  // the import thread ends; the next frame builds its root
+        Engine.Frame();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MeshFilter>());
     }
 
     [Fact]
@@ -192,9 +199,13 @@ public class ModelTests : IDisposable
         AssetModelManager manager = new GameObject("Main").AddComponent<AssetModelManager>();
         string path = Path.Combine(dir, "model.obj");
         File.Copy(WritePackage("x.spm"), path);
-        AssetsManagerBase.AssetReadyCallbackArgs result = null;
+        AssetsManagerBase.AssetReadyCallbackArgs result = null, again = null;
         manager.Request(path, args => result = args);
         RunUntil(() => result != null);
         Assert.False(result.IsSuccessed);
+        // Asked again while the first request still holds it: answered again.
+        manager.Request(path, args => again = args);
+        RunUntil(() => again != null);
+        Assert.False(again.IsSuccessed);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using DraveRix.MiniJSON;
 
 namespace DraveRix
@@ -22,13 +23,13 @@ namespace DraveRix
 		{
 			this.Type = dict["type"] as string;
 			// Each key must be present and hold a parseable string; a missing key or a null value
-			// throws, and parsing uses the current culture.
-			this.Width = float.Parse(dict["width"] as string);
-			this.Height = float.Parse(dict["height"] as string);
-			this.Length = float.Parse(dict["length"] as string);
-			this.TopDiameter = float.Parse(dict["topDiameter"] as string);
-			this.SideLength = float.Parse(dict["sideLength"] as string);
-			this.BottomDiameter = float.Parse(dict["bottomDiameter"] as string);
+			// throws. Numbers are read and written with a dot, whatever the device's culture.
+			this.Width = float.Parse(dict["width"] as string, CultureInfo.InvariantCulture);
+			this.Height = float.Parse(dict["height"] as string, CultureInfo.InvariantCulture);
+			this.Length = float.Parse(dict["length"] as string, CultureInfo.InvariantCulture);
+			this.TopDiameter = float.Parse(dict["topDiameter"] as string, CultureInfo.InvariantCulture);
+			this.SideLength = float.Parse(dict["sideLength"] as string, CultureInfo.InvariantCulture);
+			this.BottomDiameter = float.Parse(dict["bottomDiameter"] as string, CultureInfo.InvariantCulture);
 		}
 
 		public void Parse(string json)
@@ -42,14 +43,12 @@ namespace DraveRix
 			Dictionary<string, object> ARTrackableInfoDict = new Dictionary<string, object>();
 
 			ARTrackableInfoDict.Add("type", this.Type);
-			// ToString uses the current culture too, so a comma-decimal locale writes "1,5", which
-			// only parses back under the same locale.
-			ARTrackableInfoDict.Add("width", this.Width.ToString());
-			ARTrackableInfoDict.Add("height", this.Height.ToString());
-			ARTrackableInfoDict.Add("length", this.Length.ToString());
-			ARTrackableInfoDict.Add("topDiameter", this.TopDiameter.ToString());
-			ARTrackableInfoDict.Add("sideLength", this.SideLength.ToString());
-			ARTrackableInfoDict.Add("bottomDiameter", this.BottomDiameter.ToString());
+			ARTrackableInfoDict.Add("width", this.Width.ToString(CultureInfo.InvariantCulture));
+			ARTrackableInfoDict.Add("height", this.Height.ToString(CultureInfo.InvariantCulture));
+			ARTrackableInfoDict.Add("length", this.Length.ToString(CultureInfo.InvariantCulture));
+			ARTrackableInfoDict.Add("topDiameter", this.TopDiameter.ToString(CultureInfo.InvariantCulture));
+			ARTrackableInfoDict.Add("sideLength", this.SideLength.ToString(CultureInfo.InvariantCulture));
+			ARTrackableInfoDict.Add("bottomDiameter", this.BottomDiameter.ToString(CultureInfo.InvariantCulture));
 
 			return ARTrackableInfoDict;
 		}

@@ -97,6 +97,17 @@ namespace DraveRix
                     yield return 0;
                 }
 
+                // If every requester released the path while importing (even if it was requested
+                // again since), the entry is gone and the root, tracked nowhere, is destroyed.
+                if (!modelDict.ContainsValue(modelInfo))
+                {
+                    if (request.threeGameObject != null)
+                    {
+                        Destroy(request.threeGameObject);
+                    }
+                    yield break;
+                }
+
                 if (request.threeGameObject != null)
                 {
                     if (Config.EnableDebugLog())
@@ -123,8 +134,9 @@ namespace DraveRix
                         Debug.LogError(string.Format("[Unity] Load model failed : {0}", path));
                     }
 
-                    // A failed import leaves its entry with a null root, so later requests for
-                    // this path neither reuse it nor start a new load until it is unloaded.
+                    // A failed import drops its entry, so a later request for this path starts a
+                    // new load.
+                    modelDict.Remove(path);
                     LoadCompleted(new ModelReadyCallbackArgs
                         {
                             Path = path
@@ -133,6 +145,7 @@ namespace DraveRix
             }
             else
             {
+                modelDict.Remove(path);
                 LoadCompleted(new ModelReadyCallbackArgs
                     {
                         Path = path

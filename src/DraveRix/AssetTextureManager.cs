@@ -85,11 +85,12 @@ namespace DraveRix
                 texturesDict.Add(path, info);
                 yield return www;
 
-                // If every requester released the path while downloading, the result is thrown
-                // away and the pending entry dropped, so a later request starts a fresh load.
-                if (!assetsDict.ContainsKey(path))
+                // If every requester released the path while downloading (even if it was requested
+                // again since), the result is thrown away and the pending entry dropped, so a later
+                // request starts a fresh load.
+                if (!assetsDict.ContainsKey(path) || !texturesDict.ContainsValue(info))
                 {
-                    if (texturesDict.ContainsKey(path))
+                    if (texturesDict.ContainsValue(info))
                     {
                         texturesDict.Remove(path);
                     }

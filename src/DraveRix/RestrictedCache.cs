@@ -31,7 +31,7 @@ namespace DraveRix
                 {
                     if (!string.IsNullOrEmpty(infos[i]))
                     {
-                        cacheList.Add(infos[i]);
+                        cacheList.Add(Uri.UnescapeDataString(infos[i]));
 
                         if (Config.EnableDebugLog())
                         {
@@ -110,8 +110,8 @@ namespace DraveRix
 
             foreach (string dataStr in cacheList)
             {
-                // Items holding '-' would split into several entries when read back.
-                cachedDataStr.Append("-").Append(dataStr);
+                // '%' and '-' inside an item are escaped, so it reads back as one entry.
+                cachedDataStr.Append("-").Append(dataStr.Replace("%", "%25").Replace("-", "%2D"));
             }
 
             PlayerPrefs.SetString(m_PrefsKey, cachedDataStr.ToString());

@@ -1,6 +1,7 @@
 using DraveRix.MiniJSON;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace DraveRix
 {
@@ -570,10 +571,10 @@ namespace DraveRix
         override protected void ParseWithType(Dictionary<string, object> dict)
         {
             this.SubType = this.StringToSubtype(dict["subtype"] as string);
-            // Width and height must be numeric strings; float.Parse uses the current culture, and
-            // ToDict writes them with ToString, so both directions use the same culture.
-            this.BtnWidth = float.Parse(dict["width"] as string);
-            this.BtnHeight = float.Parse(dict["height"] as string);
+            // Width and height must be numeric strings, read and written by ToDict with a dot,
+            // whatever the device's culture.
+            this.BtnWidth = float.Parse(dict["width"] as string, CultureInfo.InvariantCulture);
+            this.BtnHeight = float.Parse(dict["height"] as string, CultureInfo.InvariantCulture);
             // Background and text are full nodes; if their type does not match, the as cast leaves
             // the field null and ToDict then throws.
             this.Background = SPPNode_Ver0_0_1.Parse(dict["background"] as Dictionary<string, object>) as SPPImage_Ver0_0_1;
@@ -597,8 +598,8 @@ namespace DraveRix
             var dict = base.ToDict();
 
             dict.Add("subtype", this.BtnSubtypeToString(this.SubType));
-            dict.Add("width", this.BtnWidth.ToString());
-            dict.Add("height", this.BtnHeight.ToString());
+            dict.Add("width", this.BtnWidth.ToString(CultureInfo.InvariantCulture));
+            dict.Add("height", this.BtnHeight.ToString(CultureInfo.InvariantCulture));
             dict.Add("background", this.Background.ToDict());
             dict.Add("text", this.Text.ToDict());
             // Both "url" and "tel" are always written, null when they do not apply to the subtype.
@@ -665,9 +666,9 @@ namespace DraveRix
                 var marker = dict["marker"] as Dictionary<string, object>;
                 // When "marker" is present, all three fields must be numeric strings, otherwise
                 // parsing throws.
-                inst.MarkerWidth = float.Parse(marker["width"] as string);
-                inst.MarkerHeight = float.Parse(marker["height"] as string);
-                inst.MarkerScale = float.Parse(marker["scale"] as string);
+                inst.MarkerWidth = float.Parse(marker["width"] as string, CultureInfo.InvariantCulture);
+                inst.MarkerHeight = float.Parse(marker["height"] as string, CultureInfo.InvariantCulture);
+                inst.MarkerScale = float.Parse(marker["scale"] as string, CultureInfo.InvariantCulture);
             }
             if (dict.ContainsKey("nodes"))
             {
@@ -687,9 +688,9 @@ namespace DraveRix
             if (this.MarkerWidth > 0 && this.MarkerHeight > 0 && this.MarkerScale > 0)
             {
                 var marker = new Dictionary<string, object>();
-                marker.Add("width", this.MarkerWidth.ToString());
-                marker.Add("height", this.MarkerHeight.ToString());
-                marker.Add("scale", this.MarkerScale.ToString());
+                marker.Add("width", this.MarkerWidth.ToString(CultureInfo.InvariantCulture));
+                marker.Add("height", this.MarkerHeight.ToString(CultureInfo.InvariantCulture));
+                marker.Add("scale", this.MarkerScale.ToString(CultureInfo.InvariantCulture));
                 dict.Add("marker", marker);
             }
             var nodes = new List<object>();

@@ -72,10 +72,8 @@ namespace DraveRix
 			{
 				foreach (var item in subNodes)
 				{
-					// Children are built with the parent's type, not their own "type" value, so a
-					// child of an unsupported type makes Create return null and the next line
-					// throws.
-					SPPNode subNode = SPPNode.Create(this.Type);
+					// Each child is built from its own "type" value, as SPPChapter builds its nodes.
+					SPPNode subNode = SPPNode.Create(ResourceTypeHelper.StringToType((item as Dictionary<string, object>)["type"] as string));
 					subNode.Parse(item as Dictionary<string, object>);
 					this.SubNodes.Add(subNode);
 				}

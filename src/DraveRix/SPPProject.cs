@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using DraveRix.MiniJSON;
 
 namespace DraveRix
@@ -53,7 +54,7 @@ namespace DraveRix
 			// The marker screen proportion defaults to type 1 and value 1 when its keys are
 			// absent.
 			this.MarkerScreenProportionType = dict.ContainsKey("markerScreenProportionType") ? int.Parse(dict["markerScreenProportionType"] as string) : 1;
-			this.MarkerScreenProportionValue = dict.ContainsKey("markerScreenProportionValue") ? float.Parse(dict["markerScreenProportionValue"] as string) : 1f;
+			this.MarkerScreenProportionValue = dict.ContainsKey("markerScreenProportionValue") ? float.Parse(dict["markerScreenProportionValue"] as string, CultureInfo.InvariantCulture) : 1f;
 
 			// With no "interaction" block, dragging, scaling and rotating are all enabled (1); if
 			// the block is present, all three keys are required.
@@ -116,8 +117,8 @@ namespace DraveRix
 			sppProjectDict.Add("assetBundleCenterOnScreenEnable", this.AssetBundleCenterOnScreenEnable.ToString());
 
 			sppProjectDict.Add("markerScreenProportionType", this.MarkerScreenProportionType.ToString());
-			// Written with current-culture formatting; Parse reads it back the same way.
-			sppProjectDict.Add("markerScreenProportionValue", this.MarkerScreenProportionValue.ToString());
+			// Written with a dot, whatever the device's culture, as Parse reads it.
+			sppProjectDict.Add("markerScreenProportionValue", this.MarkerScreenProportionValue.ToString(CultureInfo.InvariantCulture));
 
 			Dictionary<string, object> interactionDict = new Dictionary<string, object>();
 			interactionDict.Add("draggable", this.InteractionDraggable.ToString());

@@ -409,19 +409,20 @@ namespace DraveRix
 			{
 			case LoadState.Unknown:
 				PreparePlayer(videoPath);
-				break;
+				return true;
 			case LoadState.Loading:
                 if (Config.EnableDebugError())
                     Debug.LogError(string.Format("[Unity] Video is loading {0} : {1}", playerId, loadingVideoUrl));
 				break;
 			case LoadState.LoadError:
+				Unload();
 				PreparePlayer(videoPath);
-				break;
+				return true;
 			case LoadState.LoadSuccess:
 				// The previous video is released first so that its native player is not leaked.
 				Unload();
 				PreparePlayer(videoPath);
-				break;
+				return true;
 			default:
 				break;
 			}
@@ -461,16 +462,16 @@ namespace DraveRix
 		/// </summary>
 		public bool Unload()
 		{
-            // Unregisters even when not loaded, so an unload during Loading leaves the native
-            // player running without a registry entry.
+            // A player still loading, or one that failed, is released too.
             VideoPlayer.UnregisterPlayer(this);
            
-			if(CurLoadState == LoadState.LoadSuccess)
+			if(curLoadState != LoadState.Unknown)
 			{
 				CurLoadState = LoadState.Unknown;
 				CurPlayState = PlayState.Unknown;
 
 				CallJavaClassStatic("releasePlayer", playerId);
+				Destroy(videoTex);
 
                 if (Config.EnableDebugLog())
                     Debug.Log("[Unity] Unload video with player : " + playerId);
