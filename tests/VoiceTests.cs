@@ -95,6 +95,17 @@ public class VoiceTests : IDisposable
 		Assert.InRange(clip.length, 0.9f, 1.5f);
 		Assert.Equal(44 + clip.samples * 2, wav.Length);
 		Assert.Equal("RIFF", Encoding.ASCII.GetString(wav, 0, 4));
+
+		// Past the microphone clip's 10 s loop: no chunk goes silent at the wrap, the clip keeps the last 10 s.
+		UseMicrophone(13);
+		Engine.FrameTime = 0.07f;           // slow frames: the chunks' ends miss the loop's end
+		vectors.Clear();
+		order.RecordSoundStart(true, false);
+		Engine.Run(11f);
+		order.RecordEnd();
+		Engine.Run(1f);
+		Assert.All(vectors.GetRange(0, vectors.Count - 1), v => Assert.InRange(v[5], 200, 310));
+		Assert.InRange(clip.length, 9.9f, 10f);
 	}
 
 	[Fact]

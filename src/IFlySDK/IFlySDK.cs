@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 using SPVoiceAIInterface;
 
 namespace IFlySDK
@@ -15,9 +16,9 @@ namespace IFlySDK
             return p_m_MSCDLL.MSPLogin(username, password, appid);
         }
 
-        public static int MSPGetParam(string paramName, out string paramValue, out uint valueLen)
+        public static int MSPGetParam(string paramName, StringBuilder paramValue, ref uint valueLen)
         {
-            return p_m_MSCDLL.MSPGetParam(paramName, out paramValue, out valueLen);
+            return p_m_MSCDLL.MSPGetParam(paramName, paramValue, ref valueLen);
         }
 
         public static string MSPSearch(string paramValue, byte[] textData, ref uint dataLen, ref int errorCode)
@@ -70,9 +71,9 @@ namespace IFlySDK
             return p_m_MSCDLL.QTTSAudioGet(sessionID, out audioLen, out synthStatus, out errorCode);
         }
 
-        public static int QTTSGetParam(string sessionID, string paramName, string paramValue, uint valueLen)
+        public static int QTTSGetParam(string sessionID, string paramName, StringBuilder paramValue, ref uint valueLen)
         {
-            return p_m_MSCDLL.QTTSGetParam(sessionID, paramName, paramValue, valueLen);
+            return p_m_MSCDLL.QTTSGetParam(sessionID, paramName, paramValue, ref valueLen);
         }
 
         public static int QTTSTextPut(string sessionID, string textString, uint textLen, string param)
@@ -91,7 +92,7 @@ namespace IFlySDK
             public static extern int MSPLogin(string username, string password, string configs);
 
             [DllImport(MSCDLL_PATH)]
-            public static extern int MSPGetParam(string paramName, out string paramValue, out uint valueLen);
+            public static extern int MSPGetParam(string paramName, StringBuilder paramValue, ref uint valueLen);
 
             [DllImport(MSCDLL_PATH)]
             public static extern IntPtr MSPSearch(string paramValue, byte[] textData, ref uint dataLen, ref int errorCode);
@@ -112,7 +113,7 @@ namespace IFlySDK
             public static extern IntPtr QISRGetResult(string sessionID, out RecogStatus rsltStatus, int waitTime, out int errorCode);
 
             [DllImport(MSCDLL_PATH)]
-            public static extern int QISRGetParam(string sessionID, string paramName, string paramValue, ref uint valueLen);
+            public static extern int QISRGetParam(string sessionID, string paramName, StringBuilder paramValue, ref uint valueLen);
 
             [DllImport(MSCDLL_PATH)]
             public static extern int QISRSessionEnd(string sessionID, string hints);
@@ -126,7 +127,7 @@ namespace IFlySDK
             public static extern IntPtr QTTSAudioGet(string sessionID, out uint audioLen, out int synthStatus, out int errorCode);
 
             [DllImport(MSCDLL_PATH)]
-            public static extern int QTTSGetParam(string sessionID, string paramName, string paramValue, uint valueLen);
+            public static extern int QTTSGetParam(string sessionID, string paramName, StringBuilder paramValue, ref uint valueLen);
 
             [DllImport(MSCDLL_PATH)]
             public static extern int QTTSTextPut(string sessionID, string textString, uint textLen, string param);

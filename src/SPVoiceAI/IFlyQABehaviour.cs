@@ -147,7 +147,12 @@ namespace SPVoiceAI
             // sent.
             uint len = (uint)Encoding.UTF8.GetByteCount(_inputText);
             int errorCode = (int)IFlySDK.MSPErrorCode.MSP_SUCCESS;
-            m_json = IFlySDK.MSCDLL.MSPSearch(m_MSP_Params_str, data, ref len, ref errorCode);
+            string json = IFlySDK.MSCDLL.MSPSearch(m_MSP_Params_str, data, ref len, ref errorCode);
+            // A search overtaken by a newer question leaves m_json to the newer one.
+            if (Thread.CurrentThread == m_Thread)
+            {
+                m_json = json;
+            }
         }
 
         //解析传回的Json数据
@@ -176,9 +181,10 @@ namespace SPVoiceAI
         private void CollectInfo(Dictionary<string, object> dic, Dictionary<string, string> rt_dic)
         {
             if (dic != null && dic.ContainsKey("rc") && rc_errorCode(dic["rc"].ToString())
-                && dic.ContainsKey("operation") && op_option(dic["operation"].ToString()))
+                && dic.ContainsKey("operation") && op_option(dic["operation"].ToString())
+                && !rt_dic.ContainsKey(dic["service"].ToString()))
             {
-                // Keyed by service; a second result with the same service makes Add throw.
+                // Keyed by service; a later result with a service already held is skipped.
                 rt_dic.Add(dic["service"].ToString(), GetText(dic, dic["operation"].ToString()));
             }
         }

@@ -118,6 +118,9 @@ namespace SPVoiceAI
             m_AudioStatus = AudioStatus.ISR_AUDIO_SAMPLE_LAST;
             // An empty chunk carries the LAST flag, telling the engine no more audio follows.
             StartAudioWrite(new byte[0]);
+            // No audio may follow the LAST marker: chunks arriving while the results are polled
+            // are dropped.
+            m_isEnd = true;
             yield return StartCoroutine(StartGetResult());
             // Set before the session is closed so that later chunks are dropped by StartAudioWrite
             // instead of going to a closed session.

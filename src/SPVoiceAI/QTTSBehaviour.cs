@@ -170,6 +170,11 @@ namespace SPVoiceAI
                 }
                 m_InputTextList.RemoveAt(0);
             }
+            // Text of separators only gives no segment: it is reported as empty text is.
+            if (time == 0)
+            {
+                QTTSFirstEndHandle(this, new TEventArgs(null, "0"));
+            }
             // Left false if a session fails to begin or the text put fails, so the next StartQTTS
             // ends m_sessionID first.
             m_isDone = true;

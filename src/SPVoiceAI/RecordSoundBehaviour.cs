@@ -83,14 +83,16 @@ namespace SPVoiceAI
             }
 
             float time = 0, deltaTime = Time.time;
+            bool wrapped = false;
             AudioClip _clip = null;
             while (!m_stopRecord)
             {
-                // Time restarts at 0 once it passes the loop length, keeping crop positions inside
-                // the looping buffer.
+                // Time goes back by the loop length once it passes it, keeping crop positions inside
+                // the looping buffer and in step with the microphone.
                 if (time >= m_recordTime)
                 {
-                    time = 0;
+                    time -= m_recordTime;
+                    wrapped = true;
                     deltaTime = Time.time;
                 }
                 yield return new WaitForSeconds(YieldretTime);
@@ -112,7 +114,8 @@ namespace SPVoiceAI
 
             }
             // Once stopped, one more YieldretTime span is cropped and sent as the final chunk; the
-            // full clip from 0 then goes to the end events.
+            // clip from 0, or the last loop length once the loop has wrapped, then goes to the end
+            // events.
             time += YieldretTime;
             _clip = CropClip(m_clip, time - YieldretTime, time);
             yield return new WaitForSeconds(YieldretTime);
@@ -120,7 +123,7 @@ namespace SPVoiceAI
             {
                 DropRecordClipHandle(this, new TEventArgs(_clip));
             }//获取录音分片
-            _clip = CropClip(m_clip, 0, time);
+            _clip = wrapped || time > m_recordTime ? CropClip(m_clip, time, time + m_recordTime) : CropClip(m_clip, 0, time);
             if (RecordEndHanle != null)
             {
                 RecordEndHanle(this, new TEventArgs(_clip));
@@ -179,9 +182,9 @@ namespace SPVoiceAI
             var data = new float[sourceClip.samples];
             sourceClip.GetData(data, 0);//获取录音的全部采样数据
 
-            // Returns null when the range runs past the clip length, and callers have to handle a
-            // null chunk.
-            if (startTime > sourceClip.length || endTime > sourceClip.length)
+            // A range past the clip's end wraps to its start, as the looping microphone clip does;
+            // one longer than the clip, by more than a sample's rounding, gives null.
+            if (endTime - startTime > sourceClip.length + 1f / sourceClip.frequency)
             {
                 return null;
             }
@@ -199,7 +202,7 @@ namespace SPVoiceAI
             float[] clipSampleData = new float[endFreqPos - startFreqPos];
             for (int i = startFreqPos; i < endFreqPos; i++)
             {
-                clipSampleData[i - startFreqPos] = data[i];
+                clipSampleData[i - startFreqPos] = data[i % data.Length];
             }
 
             var audioClip = AudioClip.Create("RecordSound", clipSampleData.Length, sourceClip.channels, sourceClip.frequency, false, false);

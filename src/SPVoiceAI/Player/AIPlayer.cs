@@ -71,8 +71,8 @@ namespace SPVoiceAI.Player
         //开始播放
         public void StartPlay()
         {
-			// The AudioSource is only fetched here, so SetPitch and SetVolume do nothing before
-			// the first StartPlay, and StopPlay before it would hit a null Player.
+			// The AudioSource is only fetched here, so SetPitch, SetVolume and StopPlay do nothing
+			// to it before the first StartPlay.
 			Player = gameObject.GetComponent<AudioSource>();
 			if (Player == null) {
 				Player = gameObject.AddComponent<AudioSource>();
@@ -88,7 +88,8 @@ namespace SPVoiceAI.Player
             StopAllCoroutines();
             play = false;
             IsPlaying = false;
-            Player.Pause();
+            if (Player != null)
+                Player.Pause();
         }
 
         //设置音调
