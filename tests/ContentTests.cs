@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.IO;
 using DraveRix;
@@ -138,6 +139,7 @@ public class ContentTests
         RenderTexture first = rrt.RenderTex;
         Assert.Equal(512, first.width);
         Assert.Equal(256, first.height);
+        Assert.Equal(24, first.depth);
         rrt.GenRenderTextureWithColonSplit("128:64");
         Assert.True(first == null);
         Assert.Equal(128, rrt.Tex.width);
@@ -215,6 +217,8 @@ public class ContentTests
         Assert.Null(agent.ARSceneStatus);
         Assert.Equal(Color.red, agent.BrushColor);
         Assert.Equal(1f, agent.BrushWidth);
+        agent.SetTag("early");
+        agent.SetMessage("early");
 
         var host = new Agent();
         agent.Init(host);
@@ -249,7 +253,16 @@ public class ContentTests
         var anim = go.AddComponent<SPAnimatorWrapper>();
         anim.SetBoolTrue("Run");
         anim.SetIntegerWithColonSplit("Speed:3");
-        anim.SetFloatWithAsteriskSplit("Blend*0.5");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");     // a device whose decimal separator is a comma
+        try
+        {
+            anim.SetFloatWithAsteriskSplit("Blend*0.5");
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Contains("Illegal args", Errors(() => anim.SetIntegerWithCommaSplit("Speed")));
         Assert.True(animator.GetBool("Run"));
         Assert.Equal(3, animator.GetInteger("Speed"));

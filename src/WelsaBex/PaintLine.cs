@@ -53,7 +53,7 @@ public class PaintLine : MonoBehaviour
 
                 LineRenderer lineRenderer = obj.AddComponent<LineRenderer> ();
                 // Each stroke gets its own material instance, so colour changes affect only
-                // strokes drawn afterwards.
+                // strokes drawn afterwards; the clear methods destroy it with the stroke.
                 lineRenderer.material = new Material(Shader.Find (Pick_Shader_Name));
                 lineRenderer.material.mainTexture = strokeTex;
                 lineRenderer.material.color = PaintColor;
@@ -159,6 +159,7 @@ public class PaintLine : MonoBehaviour
         public void ClearPaintedStrokes()
         {
                 foreach (GameObject stroke in m_PaintedStrokes) {
+                        Destroy (stroke.GetComponent<LineRenderer> ().material);
                         Destroy (stroke);
                 }
                 m_PaintedStrokes.Clear ();
@@ -171,6 +172,7 @@ public class PaintLine : MonoBehaviour
                         int lastStrokeIndex = m_PaintedStrokes.Count - 1;
                         for (int i = 0; i < 3; ++i) {
                                 int objIndex = lastStrokeIndex - i;
+                                Destroy (m_PaintedStrokes[objIndex].GetComponent<LineRenderer> ().material);
                                 Destroy (m_PaintedStrokes[objIndex]);
                                 m_PaintedStrokes.RemoveAt (objIndex);
                         }

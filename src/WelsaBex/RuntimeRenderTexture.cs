@@ -53,7 +53,7 @@ namespace WelsaBex
                 {
                         DisposeOldRenderTexture ();
                         // The texture is created only; it is not bound to any camera here.
-                        RenderTex = new RenderTexture (width, height, -20);
+                        RenderTex = new RenderTexture (width, height, 24);
                 }
 
                 private void DisposeOldRenderTexture()

@@ -278,12 +278,16 @@ namespace WelsaBex
 
 		#region Setter and Getter
 		public void SetTag(string value) {
-			// Unlike the other setters this has no null check, so calling it before Init throws.
+			if (m_Agent == null) {
+				return;
+			}
 			m_Agent.Tag = value;
 		}
 
 		public void SetMessage(string value) {
-			// Also throws if it is called before Init.
+			if (m_Agent == null) {
+				return;
+			}
 			m_Agent.Message = value;
 		}
 		#endregion

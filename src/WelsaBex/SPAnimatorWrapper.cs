@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using DraveRix;
 
@@ -96,8 +97,8 @@ namespace WelsaBex
         }
 
         /// <summary>
-        /// Same two-part rule as SetInteger. Single.Parse uses the current culture, so "Blend,0.5"
-        /// can fail to parse where comma is the decimal separator.
+        /// Same two-part rule as SetInteger; the value is read with a dot, whatever the device's
+        /// culture.
         /// </summary>
         private void SetFloat(string[] args){
             try{
@@ -105,7 +106,7 @@ namespace WelsaBex
                     throw new Exception("Illegal args");
                 }
 
-                TargetAnimator.SetFloat(args[0], Single.Parse(args[1]));
+                TargetAnimator.SetFloat(args[0], Single.Parse(args[1], CultureInfo.InvariantCulture));
             }catch (Exception e) {
                 Debug.LogError(e.ToString());
             }

@@ -164,12 +164,18 @@ namespace WelsaBex
             Texture2D tempTexture2D = GetTexture2DCopyFrom(TargetTexture);
 
             //read the pixel information
-            ExtractPixelsInfo(tempTexture2D);
-            if (tempTexture2D != null)
+            try
             {
-                // The copy is a native Unity object and is not freed by garbage collection, so it
-                // is destroyed once counted.
-                Object.Destroy(tempTexture2D);
+                ExtractPixelsInfo(tempTexture2D);
+            }
+            finally
+            {
+                if (tempTexture2D != null)
+                {
+                    // The copy is a native Unity object and is not freed by garbage collection, so
+                    // it is destroyed once counted, or when counting fails.
+                    Object.Destroy(tempTexture2D);
+                }
             }
                      
         }
