@@ -415,9 +415,6 @@ namespace DraveRix
                     Debug.LogError(string.Format("[Unity] Video is loading {0} : {1}", playerId, loadingVideoUrl));
 				break;
 			case LoadState.LoadError:
-				Unload();
-				PreparePlayer(videoPath);
-				return true;
 			case LoadState.LoadSuccess:
 				// The previous video is released first so that its native player is not leaked.
 				Unload();

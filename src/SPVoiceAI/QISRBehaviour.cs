@@ -118,13 +118,10 @@ namespace SPVoiceAI
             m_AudioStatus = AudioStatus.ISR_AUDIO_SAMPLE_LAST;
             // An empty chunk carries the LAST flag, telling the engine no more audio follows.
             StartAudioWrite(new byte[0]);
-            // No audio may follow the LAST marker: chunks arriving while the results are polled
-            // are dropped.
+            // Set right after the LAST marker so that later chunks are dropped by StartAudioWrite
+            // instead of following it while the results are polled, or going to a closed session.
             m_isEnd = true;
             yield return StartCoroutine(StartGetResult());
-            // Set before the session is closed so that later chunks are dropped by StartAudioWrite
-            // instead of going to a closed session.
-            m_isEnd = true;
             int errorCode = MSCDLL.QISRSessionEnd(m_sessionID, "normal end");
             if (MSPLOG.Debug("QISREnd", errorCode))
             {
