@@ -6,7 +6,7 @@ using DraveRix;
 using UnityEngine;
 using Xunit;
 
-// Jobs 22 and 23: VideoPlayer and ScreenRecorder through the native Android side's stand-ins.
+// VideoPlayer and ScreenRecorder through the native Android side's stand-ins.
 public class AndroidSideTests : IDisposable
 {
 	readonly string dir = Path.Combine(Path.GetTempPath(), "android-side-" + Guid.NewGuid().ToString("N"));

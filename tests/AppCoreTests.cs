@@ -6,7 +6,7 @@ using DraveRix;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 10: the app on the scene that the start (examples/Scene) builds, driven as the native side
+// The app on the scene that the start (examples/Scene) builds, driven as the native side
 // drives it: messages to NativeMessageReceiver, key presses, what the camera sees. The native side's
 // calls are read from what its stand-ins print.
 public class AppCoreTests : IDisposable

@@ -4,7 +4,7 @@ using System.Globalization;
 using DraveRix;
 using Xunit;
 
-// Job 27: the scene config model (SPPConfig with its _Ver0_0_1 classes, SPPProject and its parts).
+// The scene config model (SPPConfig with its _Ver0_0_1 classes, SPPProject and its parts).
 public class ConfigModelTests
 {
 	public ConfigModelTests()

@@ -13,7 +13,7 @@ using ZXing;
 using ZXing.Common;
 using ZXing.QrCode;
 
-// Jobs 29-31: QRHelper, EasyARLauncher and the WelsaBex content components.
+// QRHelper, EasyARLauncher and the WelsaBex content components.
 public class ContentTests
 {
     public ContentTests() { Engine.Reset(); }

@@ -5,7 +5,7 @@ using SPVoiceAI;
 using UnityEngine;
 using Xunit;
 
-// Jobs 18, 21, 24 and 28: AudioFormat, AssetTextureManager, CameraEffectPoster, RestrictedCache and InfoCache.
+// AudioFormat, AssetTextureManager, CameraEffectPoster, RestrictedCache and InfoCache.
 public class FoundationTests : IDisposable
 {
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "foundation-" + Guid.NewGuid().ToString("N"));

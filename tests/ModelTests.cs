@@ -9,7 +9,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using Xunit;
 
-// Jobs 19 and 20: model packages through ThreeImporter and AssetModelManager.
+// Model packages through ThreeImporter and AssetModelManager.
 public class ModelTests : IDisposable
 {
     readonly string dir = Path.Combine(Path.GetTempPath(), "modeltests-" + Guid.NewGuid().ToString("N"));

@@ -10,7 +10,7 @@ using StbImageWriteSharp;
 using UnityEngine;
 using Xunit;
 
-// AR tracking (jobs 11, 25, 26): a scene of MetaioCallbackManager and the component under test, the
+// AR tracking: a scene of MetaioCallbackManager and the component under test, the
 // metaio stand-in's camera pointed at image files.
 public class TrackingTests : IDisposable
 {

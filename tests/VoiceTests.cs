@@ -10,7 +10,7 @@ using SPVoiceAIInterface;
 using UnityEngine;
 using Xunit;
 
-// Voice AI (jobs 12-17): SPVoiceAIMainManager on a GameObject as the scene holds it, commands through
+// Voice AI: SPVoiceAIMainManager on a GameObject as the scene holds it, commands through
 // InterfaceManager.GetOrder(), results from GetSender()'s events, the iFly service being libMSCPlugin.
 public class VoiceTests : IDisposable
 {
