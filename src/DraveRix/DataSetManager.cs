@@ -212,8 +212,8 @@ namespace DraveRix{
 				}
 				
 				loadedPatternList.Clear();
-				foreach(var pattenrDic in patternIdDic){
-					loadedPatternList.Add(pattenrDic.Key);
+				foreach(var patternCosId in patternIdDic){
+					loadedPatternList.Add(patternCosId.Key);
 				}
 				// This raises the event without a null check, so a subscriber must be attached
 				// before loading.

@@ -96,7 +96,7 @@ namespace SPVoiceAI
             string session_begin_params = "voice_name = " + m_speaker + ", text_encoding = UTF8, sample_rate = 16000, speed = " + m_speed + ", volume = " + m_volume + ", pitch = " + m_pitch + ", rdn = " + m_rdn;
             // Holds the original segment count; comparing it with the shrinking list shows which
             // segment just finished.
-            int time = m_InputTextList.Count;
+            int segmentCount = m_InputTextList.Count;
             while (m_InputTextList.Count > 0)
             {
                 m_sessionID = MSCDLL.QTTSSessionBegin(session_begin_params, out errorCode);//创建会话
@@ -156,11 +156,11 @@ namespace SPVoiceAI
                 // The first segment always raises FirstEnd, even when it is the only one; AllEnd
                 // fires only when there are two or more segments. With 3 segments: First, Clip,
                 // All.
-                if (m_InputTextList.Count == time)
+                if (m_InputTextList.Count == segmentCount)
                 {
-                    QTTSFirstEndHandle(this, new TEventArgs(resultdata, time.ToString()));
+                    QTTSFirstEndHandle(this, new TEventArgs(resultdata, segmentCount.ToString()));
                 }
-                else if (time > 1 && m_InputTextList.Count == 1)
+                else if (segmentCount > 1 && m_InputTextList.Count == 1)
                 {
                     QTTSEnd(m_resultdata);
                 }
@@ -171,7 +171,7 @@ namespace SPVoiceAI
                 m_InputTextList.RemoveAt(0);
             }
             // Text of separators only gives no segment: it is reported as empty text is.
-            if (time == 0)
+            if (segmentCount == 0)
             {
                 QTTSFirstEndHandle(this, new TEventArgs(null, "0"));
             }

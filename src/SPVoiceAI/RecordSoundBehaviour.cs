@@ -49,8 +49,8 @@ namespace SPVoiceAI
                 DestroyImmediate(m_clip, true);//用于开启新录音时删除之前的录音内容
             }
             StopAllCoroutines();
-            string[] mark = Microphone.devices;
-            if (mark == null || mark.Length < 0)
+            string[] devices = Microphone.devices;
+            if (devices == null || devices.Length < 0)
             {
                 return;
             }

@@ -73,14 +73,14 @@ namespace SPVoiceAI
         }
 
         /// <summary>
-        /// EndTime is the number of segments the synthesized text was split into, and 0 when the
+        /// segmentCount is the number of segments the synthesized text was split into, and 0 when the
         /// text was empty.
         /// </summary>
-        public void QTTSFirstEnd(AudioClip clip, byte[] wavByte, int EndTime)
+        public void QTTSFirstEnd(AudioClip clip, byte[] wavByte, int segmentCount)
         {
             if (QTTSFirstEndAction != null)
             {
-                QTTSFirstEndAction(clip, wavByte, EndTime);
+                QTTSFirstEndAction(clip, wavByte, segmentCount);
             }
         }
 

@@ -22,7 +22,7 @@ namespace SPVoiceAIInterface
 		void Recording(int[] vector);
 		void QISREnd(string text);
 		void SemanticsEnd(string text, Dictionary<string, string> dic);
-		void QTTSFirstEnd(AudioClip clip, byte[] wavByte, int EndTime);
+		void QTTSFirstEnd(AudioClip clip, byte[] wavByte, int segmentCount);
 		void QTTSClipEnd(AudioClip clip, byte[] wavByte);
 		void QTTSAllEnd(AudioClip clip, byte[] wavByte);
 	}

@@ -14,10 +14,10 @@ namespace WelsaBex
                 }
 		
 		/// <summary>
-		/// The key says Animator but stores the camera; changing it would break data that is
-		/// already saved.
+		/// Shared by SaveFields and ReadFields; changing it stops previously saved data from
+		/// restoring.
 		/// </summary>
-		private const string Target_Animator_Save_Key = "TargetCamera";
+		private const string Target_Camera_Save_Key = "TargetCamera";
 
                 public RenderTexture TargetTexture
                 {
@@ -133,14 +133,14 @@ namespace WelsaBex
                 public override void SaveFields ()
                 {
                         base.SaveFields ();
-			AddSerializeComponent (Target_Animator_Save_Key, TargetCamera);
+			AddSerializeComponent (Target_Camera_Save_Key, TargetCamera);
                 }
 
                 public override void ReadFields ()
                 {
                         base.ReadFields ();
                         // The value becomes null if the saved component is not a Camera.
-                        TargetCamera = GetSerializeComponent (Target_Animator_Save_Key) as Camera;
+                        TargetCamera = GetSerializeComponent (Target_Camera_Save_Key) as Camera;
                 }
 
                 public void CopyFromCamera(Camera cam)

@@ -59,7 +59,7 @@ namespace SPVoiceAI.Player
         /// This overload clears and destroys everything already queued before adding, so the new
         /// clip replaces the queue instead of joining it.
         /// </summary>
-        public void AddAudioIntoList(AudioClip clip, byte[] wavByte, int i)
+        public void AddAudioIntoList(AudioClip clip, byte[] wavByte, int segmentCount)
         {
             Init();
             if (clip != null)
@@ -93,24 +93,24 @@ namespace SPVoiceAI.Player
         }
 
         //设置音调
-        public void SetPitch(float i)
+        public void SetPitch(float pitch)
         {
             // Pitch is clamped to the range -3 to 3.
-            if (i > 3)
-                i = 3;
-            else if (i < -3)
-                i = -3;
+            if (pitch > 3)
+                pitch = 3;
+            else if (pitch < -3)
+                pitch = -3;
             if (Player != null)
-                Player.pitch = i;
+                Player.pitch = pitch;
         }
 
-        public void SetVolume(float i)
+        public void SetVolume(float volume)
         {
             // Only the upper bound is clamped; values below zero are passed through.
-            if (i > 1)
-                i = 1;
+            if (volume > 1)
+                volume = 1;
             if (Player != null)
-                Player.volume = i;
+                Player.volume = volume;
         }
 
         //释放音频资源
