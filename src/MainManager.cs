@@ -142,7 +142,7 @@ public class MainManager : MonoBehaviour {
 		}
 		
 		if(modified){
-			metaio.Vector2di resolutionChangedTo = metaio.MetaioSDKUnity.startCamera(metaioCamera);
+			metaio.MetaioSDKUnity.startCamera(metaioCamera);
 		}
 		
 		return modified;
@@ -173,7 +173,7 @@ public class MainManager : MonoBehaviour {
 			metaioCamera.downsample = 1;
 		}
 		
-		metaio.Vector2di resolutionChangedTo = metaio.MetaioSDKUnity.startCamera(metaioCamera);
+		metaio.MetaioSDKUnity.startCamera(metaioCamera);
 		return true;
 	}
 	#endregion

@@ -58,8 +58,7 @@ namespace DraveRix
         public static SPPConfig Parse(string json)
         {
             var dict = Json.Deserialize(json) as Dictionary<string, object>;
-            var inst = Parse(dict);
-            return inst;
+            return Parse(dict);
         }
 
         static uint Compatible_Major_Version = 1;

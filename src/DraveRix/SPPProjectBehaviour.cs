@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CET = System.Collections.Generic.Dictionary<string, bool>;
-using ST = UnityEngine.Shader;
 
 namespace DraveRix
 {

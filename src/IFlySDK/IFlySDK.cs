@@ -58,12 +58,7 @@ namespace IFlySDK
 
         public static string QTTSSessionBegin(string sessionID, out int errorCode)
         {
-#if UNITY_EDITOR
-            string str = Marshal.PtrToStringAnsi( p_m_MSCDLL.QTTSSessionBegin(sessionID, out errorCode));
-            return str;
-#else
             return Marshal.PtrToStringAnsi(p_m_MSCDLL.QTTSSessionBegin(sessionID, out errorCode));
-#endif
         }
 
         public static IntPtr QTTSAudioGet(string sessionID, out uint audioLen, out int synthStatus, out int errorCode)

@@ -74,8 +74,7 @@ namespace SPVoiceAI
                 // the short cast instead of saturating.
                 short sample = (short)(_sample[i] * rescaleFactor);
 
-                byte[] byteArr = new byte[2];
-                byteArr = BitConverter.GetBytes(sample);
+                byte[] byteArr = BitConverter.GetBytes(sample);
                 _byteData[i * 2] = byteArr[0];
                 _byteData[i * 2 + 1] = byteArr[1];
             }

@@ -192,8 +192,8 @@ namespace SPVoiceAI
                         m_OuptutText += _result;
                     }
 
-                    // A status of 5 or higher ends the loop, as does any error code.
-                    if ((int)m_RecStatus >= 5)
+                    // A complete speech status ends the loop, as does any error code.
+                    if (m_RecStatus >= RecogStatus.ISR_REC_STATUS_SPEECH_COMPLETE)
                     {
                         break;
                     }
