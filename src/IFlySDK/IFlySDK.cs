@@ -56,9 +56,9 @@ namespace IFlySDK
             return p_m_MSCDLL.QISRSessionEnd(sessionID, hints);
         }
 
-        public static string QTTSSessionBegin(string sessionID, out int errorCode)
+        public static string QTTSSessionBegin(string paramValue, out int errorCode)
         {
-            return Marshal.PtrToStringAnsi(p_m_MSCDLL.QTTSSessionBegin(sessionID, out errorCode));
+            return Marshal.PtrToStringAnsi(p_m_MSCDLL.QTTSSessionBegin(paramValue, out errorCode));
         }
 
         public static IntPtr QTTSAudioGet(string sessionID, out uint audioLen, out int synthStatus, out int errorCode)
@@ -116,7 +116,7 @@ namespace IFlySDK
 
 
             [DllImport(MSCDLL_PATH)]
-            public static extern IntPtr QTTSSessionBegin(string sessionID, out int errorCode);
+            public static extern IntPtr QTTSSessionBegin(string paramValue, out int errorCode);
 
             [DllImport(MSCDLL_PATH)]
             public static extern IntPtr QTTSAudioGet(string sessionID, out uint audioLen, out int synthStatus, out int errorCode);

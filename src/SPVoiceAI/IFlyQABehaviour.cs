@@ -60,12 +60,12 @@ namespace SPVoiceAI
         }
 
         //查找线程
-        IEnumerator LookForThread(string outputText)
+        IEnumerator LookForThread(string inputText)
         {
             IsQAing = true;
 
             // m_json is written by the worker and read here only after the thread has ended.
-            m_Thread = new Thread(() => { StartMSPSearch(outputText); });
+            m_Thread = new Thread(() => { StartMSPSearch(inputText); });
             m_Thread.Start();
 
             yield return new UnityEngine.WaitForEndOfFrame();

@@ -104,7 +104,7 @@ namespace SPVoiceAI
         }
 
         //过程：调用QISR引擎会话结束
-        void QISREnd(string m_sessionID)
+        void QISREnd(string sessionID)
         {
             StartCoroutine(EndHandle());
         }
